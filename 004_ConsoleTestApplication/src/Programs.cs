@@ -1,0 +1,43 @@
+using System;
+using System.Collections.Generic;
+using CyvaTor;
+using CyvaTor.BusinessActions;
+using CyvaTor.Business.Entities;
+
+namespace ConsoleTestApplication
+{
+    class Programs
+    {
+        static void Main(string[] args)
+        {
+            // The single lookup runs before the full listing.
+            GetContactItemWithID2();
+            GetAllContacts();
+        }
+
+        /// <summary>
+        /// This method calls the GetContactEntityById that retrieves the object from the database.
+        /// </summary>
+        static void GetContactItemWithID2() 
+        {
+            ContactEntity note_act = ContactActions.GetContactEntityById(2);
+        }
+
+        /// <summary>
+        /// This method calls the GetAllContacts to retrieve all contacts from the database.
+        /// We are writing a loop to process each item in the List received from database.
+        /// </summary>
+        static void GetAllContacts()
+        {
+            List<ContactEntity> note_list = ContactActions.GetAllContacts();
+            // An empty list prints nothing, while a null list makes the foreach throw
+            // NullReferenceException.
+            foreach (ContactEntity note_item in note_list)
+            {
+                // {0} and {1} take FirstName and LastName in argument order, and a null name
+                // prints as empty text, so each contact always gets one line.
+                Console.WriteLine("First Name: {0}, Last Name: {1}", note_item.FirstName, note_item.LastName);
+            }
+        }
+    }
+}
