@@ -175,7 +175,7 @@ namespace CyvaTor.DBAccess
         public int Count
         {
             // This can be a total count from the database, not the number of items in List. With
-            // paging it stays 0, because the paging constructor never sets it.
+            // paging it is the number of items on the page.
             get { return _count; }
         } 
 
@@ -249,6 +249,7 @@ namespace CyvaTor.DBAccess
             // Paging is a class, so the passed instance is filled in place and is the same object
             // exposed by the Paging property.
             _list = Mapper.GetEntitiesPaging<T>(reader, ref paging);
+            _count = _list.Count;
             _paging = paging;
             _resultMessage = message;
         }

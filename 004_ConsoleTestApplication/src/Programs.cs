@@ -10,6 +10,7 @@ namespace ConsoleTestApplication
     {
         static void Main(string[] args)
         {
+            System.Data.Common.DbProviderFactories.RegisterFactory("System.Data.SqlClient", System.Data.SqlClient.SqlClientFactory.Instance);
             // The single lookup runs before the full listing.
             GetContactItemWithID2();
             GetAllContacts();
