@@ -19,28 +19,34 @@ BEGIN
     SELECT c.id, c.Title, c.FirstName, c.LastName, c.EmailAddress FROM Contact c WHERE c.id = ID;
 END //
 
--- Without PageSize: the rows by id, at most top when it is given.
+-- Without PageSize: the rows, at most top when it is given.
 -- With PageSize: one row BeginRec, EndRec, TotalRec, then page PageIndex (from 0) of the rows.
-CREATE PROCEDURE pContactList(IN top INT, IN PageIndex INT, IN PageSize INT)
+-- Rows come by id, or first by the column SortField names, in SortDirection ASC or DESC.
+CREATE PROCEDURE pContactList(IN top INT, IN PageIndex INT, IN PageSize INT,
+    IN SortField VARCHAR(50), IN SortDirection VARCHAR(4), OUT ReturnMessage VARCHAR(100))
 BEGIN
     DECLARE BeginRec INT;
     DECLARE EndRec INT;
     DECLARE TotalRec INT;
-    DECLARE Skipped INT;
-    IF PageSize IS NULL THEN
-        IF top IS NULL THEN
-            SELECT c.id, c.Title, c.FirstName, c.LastName, c.EmailAddress FROM Contact c ORDER BY c.id;
-        ELSE
-            SELECT c.id, c.Title, c.FirstName, c.LastName, c.EmailAddress FROM Contact c ORDER BY c.id LIMIT top;
-        END IF;
-    ELSE
+    DECLARE Skipped INT DEFAULT 0;
+    DECLARE Taken INT DEFAULT IFNULL(top, 2147483647);
+    SELECT COUNT(*) INTO TotalRec FROM Contact;
+    IF PageSize IS NOT NULL THEN
         SET Skipped = IFNULL(PageIndex, 0) * PageSize;
-        SELECT COUNT(*) INTO TotalRec FROM Contact;
+        SET Taken = PageSize;
         SET BeginRec = Skipped + 1;
         SET EndRec = LEAST(Skipped + PageSize, TotalRec);
         SELECT BeginRec, EndRec, TotalRec;
-        SELECT c.id, c.Title, c.FirstName, c.LastName, c.EmailAddress FROM Contact c ORDER BY c.id LIMIT Skipped, PageSize;
     END IF;
+    SELECT c.id, c.Title, c.FirstName, c.LastName, c.EmailAddress FROM Contact c
+    ORDER BY
+        CASE WHEN SortDirection = 'DESC' THEN NULL
+            ELSE ELT(FIELD(SortField, 'Title', 'FirstName', 'LastName', 'EmailAddress'), c.Title, c.FirstName, c.LastName, c.EmailAddress) END,
+        CASE WHEN SortDirection = 'DESC'
+            THEN ELT(FIELD(SortField, 'Title', 'FirstName', 'LastName', 'EmailAddress'), c.Title, c.FirstName, c.LastName, c.EmailAddress) END DESC,
+        c.id
+    LIMIT Skipped, Taken;
+    SET ReturnMessage = CONCAT(TotalRec, ' contacts');
 END //
 
 -- Inserts when ID is 0 or NULL and gives back the new id through ID, else updates that row.

@@ -41,9 +41,10 @@ namespace CyvaTor.Business
         /// <returns>a <see cref="DataSourceCollection{T}"/> from the given entities</returns>
         public static DataSourceCollection<T> GetEntities<T>(bool allowPaging, int page, int pageSize, FilterInfo[] filters) where T : IBaseEntity
         {
-            // allowPaging, page and pageSize are never read here, so this returns every record
-            // matching the filters with no paging applied; use GetEntitiesPaging for paged
-            // results.
+            // With allowPaging, page and pageSize go to the procedure as its PageIndex and PageSize
+            // parameters and only that page comes back; without it, every matching record does.
+            if (allowPaging)
+                return GetEntitiesPaging<T>(new Paging(), (filters ?? new FilterInfo[0]).Concat(new[] { new FilterInfo("PageIndex", page), new FilterInfo("PageSize", pageSize) }).ToArray());
             return GetEntities<T>(filters, string.Empty);
         }
         /// <summary>
@@ -57,8 +58,7 @@ namespace CyvaTor.Business
 
         public static DataSourceCollection<T> GetEntities<T>(bool allowPaging, int page, int pageSize) where T : IBaseEntity
         {
-            // Passes an empty filter array rather than null, but since the paging arguments are
-            // then ignored, this behaves the same as the parameterless GetEntities.
+            // Passes an empty filter array rather than null, so only the paging arguments apply.
             return GetEntities<T>(allowPaging, page, pageSize, new FilterInfo[] { });
         }
         /// <summary>
@@ -69,9 +69,7 @@ namespace CyvaTor.Business
         /// <returns>a <see cref="DataSourceCollection{T}"/> from the given entities</returns>
         public static DataSourceCollection<T> GetEntities<T>(string sortField, string sortDirection, FilterInfo[] filters) where T : IBaseEntity
         {
-            // sortField and sortDirection are never read, so the result is not sorted by them and
-            // the order comes from the data access layer's default.
-            return GetEntities<T>(filters, string.Empty);
+            return GetEntities<T>(sortField, sortDirection, filters, string.Empty);
         }
         /// <summary>
         /// Returns a list of entities of the <typeparamref name="T"/> type
@@ -82,9 +80,7 @@ namespace CyvaTor.Business
         /// <returns>a <see cref="DataSourceCollection{T}"/> from the given entities</returns>
         public static DataSourceCollection<T> GetEntities<T>(string sortField, string sortDirection, FilterInfo[] filters, string spName) where T : IBaseEntity
         {
-            // The sort arguments are dropped here as well; only the filters and the stored
-            // procedure name reach the data access layer.
-            return GetEntities<T>(filters, spName);
+            return DBAccessBase.GetEntities<T>(sortField, sortDirection, filters, spName);
         }
         /// <summary>
         /// Returns a list of entities for the <typeparamref name="T"/> type

@@ -128,14 +128,20 @@ namespace CyvaTor.DBAccess
                 OpenConnection();
             //set Connection 
             cmd.Connection = Connection;
-            //Read data from database
-            DbDataReader reader = cmd.ExecuteReader();
             //create new instance of data table
             DataTable dt = new DataTable();
-            //load all data in data table object
-            dt.Load(reader);
-            //close connection
-            CloseConnection();
+            try
+            {
+                //Read data from database
+                DbDataReader reader = cmd.ExecuteReader();
+                //load all data in data table object
+                dt.Load(reader);
+            }
+            finally
+            {
+                //close connection
+                CloseConnection();
+            }
             // The reader is fully loaded into the table, and the connection is closed before the
             // table is returned.
             return dt;

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Data.Common;
+using System.Linq;
 using System.Reflection;
 using CyvaTor.Business.Entities;
 
@@ -160,14 +161,17 @@ namespace CyvaTor.DBAccess
             //Select DbType based on type
             switch (pType.ToString())
             {
-                // Matching is by full type name; nullable types other than DateTime fall into the
-                // String default.
+                // Matching is by full type name; nullable types other than DateTime and Int32 fall
+                // into the String default.
                 case "System.Int16":
                     return DbType.Int16;
                 case "System.Int32":
+                case "System.Nullable`1[System.Int32]":
                     return DbType.Int32;
                 case "System.Int64":
                     return DbType.Int64;
+                case "System.Single":
+                    return DbType.Single;
                 case "System.Double":
                     return DbType.Double;
                 case "System.Decimal":
@@ -178,9 +182,12 @@ namespace CyvaTor.DBAccess
                     return DbType.DateTime;
                 case "System.Boolean":
                     return DbType.Boolean;
+                case "System.Guid":
+                    return DbType.Guid;
+                case "System.Byte[]":
+                    return DbType.Binary;
                 default:
-                    // Any unlisted type, such as Guid, byte[], Single or a nullable int, is sent
-                    // as String.
+                    // Any other type is sent as String.
                     return DbType.String;
             }
         }
@@ -239,38 +246,45 @@ namespace CyvaTor.DBAccess
         public static DataSourceCollection<T> GetEntities<T>(FilterInfo[] filters, string spName)
             where T : IBaseEntity
         {
-            // Constructing DBAccess opens the connection right away, even when the method then
-            // throws for a missing procedure name.
+            // Constructing DBAccess opens the connection right away; the finally below closes it
+            // on every path, a missing procedure name included.
             DBAccess objDB = new DBAccess();
             string message = string.Empty;
-            //if the store procedure name empty
-            if (spName == string.Empty)
-                spName = Utils.GetProcedureName<T>(Utils.ProcedureType.List);
-            // if the name is still empty throw ex
-            if (spName == string.Empty)
-                throw new Utils.EntityException<T>("List");
-
-            //create command
-            DbCommand cmd = objDB.CreateCommand(spName);
-
-            //add filter
-            if (filters != null)
-                cmd = AddFilters(cmd, filters);
-
             try
             {
-                // This reads the output parameter before the procedure runs, so it holds the value
-                // from before execution.
-                if (cmd.Parameters.Contains("@ReturnMessage"))
-                    message = cmd.Parameters["@ReturnMessage"].Value.ToString();
+                //if the store procedure name empty
+                if (spName == string.Empty)
+                    spName = Utils.GetProcedureName<T>(Utils.ProcedureType.List);
+                // if the name is still empty throw ex
+                if (spName == string.Empty)
+                    throw new Utils.EntityException<T>("List");
+
+                //create command
+                DbCommand cmd = objDB.CreateCommand(spName);
+
+                //add filter
+                if (filters != null)
+                    cmd = AddFilters(cmd, filters);
+
+                // The reader is consumed fully before CloseConnection; reversing the order would cut
+                // the reader off.
+                DbDataReader reader = objDB.GetReader(cmd);
+                DataSourceCollection<T> dll = new DataSourceCollection<T>(reader, message);
+                // Output parameters are filled once the reader is closed, so the message is read
+                // after that.
+                reader.Close();
+                try
+                {
+                    if (cmd.Parameters.Contains("@ReturnMessage"))
+                        dll.ResultMessage = cmd.Parameters["@ReturnMessage"].Value.ToString();
+                }
+                catch { }
+                return dll;
             }
-            catch { }
-            
-            // The reader is consumed fully before CloseConnection; reversing the order would cut
-            // the reader off.
-            DataSourceCollection<T> dll = new DataSourceCollection<T>(objDB.GetReader(cmd), message);
-            objDB.CloseConnection();
-            return dll;
+            finally
+            {
+                objDB.CloseConnection();
+            }
         }
 
         /// <summary>
@@ -282,8 +296,7 @@ namespace CyvaTor.DBAccess
         public static DataSourceCollection<T> GetEntities<T>(FilterInfo[] filters)
             where T : IBaseEntity
         {
-            // Sorting arguments are ignored all the way down; only the filters and the procedure
-            // name reach the query.
+            // Empty sort arguments are skipped by AddFilters, so only the filters reach the query.
             return GetEntities<T>(string.Empty, string.Empty, filters, string.Empty);
         }
 
@@ -298,8 +311,10 @@ namespace CyvaTor.DBAccess
         public static DataSourceCollection<T> GetEntities<T>(bool allowPaging, int page, int pageSize)
             where T : IBaseEntity
         {
-            // allowPaging, page and pageSize are not used; this returns the unpaged list without
-            // filters.
+            // With allowPaging, page and pageSize go to the procedure as its PageIndex and PageSize
+            // parameters; without it, this returns the unpaged list without filters.
+            if (allowPaging)
+                return GetEntitiesPaging<T>(new Paging(), new[] { new FilterInfo("PageIndex", page), new FilterInfo("PageSize", pageSize) }, string.Empty);
             return GetEntities<T>(new FilterInfo[0]);
         }
 
@@ -314,7 +329,7 @@ namespace CyvaTor.DBAccess
         public static DataSourceCollection<T> GetEntities<T>(string sortField, string sortDirection, FilterInfo[] filters)
             where T : IBaseEntity
         {
-            return GetEntities<T>(filters, string.Empty);
+            return GetEntities<T>(sortField, sortDirection, filters, string.Empty);
         }
 
         /// <summary>
@@ -329,7 +344,9 @@ namespace CyvaTor.DBAccess
         public static DataSourceCollection<T> GetEntities<T>(string sortField, string sortDirection, FilterInfo[] filters, string spName)
             where T : IBaseEntity
         {
-            return GetEntities<T>(filters, spName);
+            // The sort field and direction go to the procedure as its SortField and SortDirection
+            // parameters.
+            return GetEntities<T>((filters ?? new FilterInfo[0]).Concat(new[] { new FilterInfo("SortField", (object)sortField), new FilterInfo("SortDirection", (object)sortDirection) }).ToArray(), spName);
         }
         #endregion
 
@@ -362,30 +379,38 @@ namespace CyvaTor.DBAccess
             // procedure's first result set.
             DBAccess objDB = new DBAccess();
             string message=string.Empty;
-            //if the store procedure name empty
-            if (spName == string.Empty)
-                spName = Utils.GetProcedureName<T>(Utils.ProcedureType.List);
-            // if the name is still empty throw ex
-            if (spName == string.Empty)
-                throw new Utils.EntityException<T>("List");
+            try
+            {
+                //if the store procedure name empty
+                if (spName == string.Empty)
+                    spName = Utils.GetProcedureName<T>(Utils.ProcedureType.List);
+                // if the name is still empty throw ex
+                if (spName == string.Empty)
+                    throw new Utils.EntityException<T>("List");
 
-            //create command
-            DbCommand cmd = objDB.CreateCommand(spName);
+                //create command
+                DbCommand cmd = objDB.CreateCommand(spName);
 
-            //add filter
-            if (filters != null)
-                cmd = AddFilters(cmd, filters);
-            try 
-            { 
-                // As with the unpaged list, this reads @ReturnMessage before execution.
-                if (cmd.Parameters.Contains("@ReturnMessage"))
-                    message = cmd.Parameters["@ReturnMessage"].Value.ToString();
+                //add filter
+                if (filters != null)
+                    cmd = AddFilters(cmd, filters);
+                DbDataReader reader = objDB.GetReader(cmd);
+                DataSourceCollection<T> dll = new DataSourceCollection<T>(reader, paging, message);
+                // As with the unpaged list, @ReturnMessage is read once the reader is closed.
+                reader.Close();
+                try 
+                { 
+                    if (cmd.Parameters.Contains("@ReturnMessage"))
+                        dll.ResultMessage = cmd.Parameters["@ReturnMessage"].Value.ToString();
+                }
+                catch
+                { }
+                return dll;
             }
-            catch
-            { }
-            DataSourceCollection<T> dll = new DataSourceCollection<T>(objDB.GetReader(cmd), paging, message);
-            objDB.CloseConnection();
-            return dll;
+            finally
+            {
+                objDB.CloseConnection();
+            }
         }
         #endregion
 
@@ -432,13 +457,14 @@ namespace CyvaTor.DBAccess
             Type type = entity.GetType();
             //Get propertie from entity
             PropertyInfo[] pros = type.GetProperties();
-            // Opens a connection that stays open if a missing procedure name throws below.
+            // Opens a connection, which is closed again if a missing procedure name throws below.
             DBAccess objDB = new DBAccess();
             //Objtian sp save name
             string _spName = Utils.GetProcedureName<T>(Utils.ProcedureType.Save);
             //if the name is empty
             if (_spName == string.Empty)
             {
+                objDB.CloseConnection();
                 throw new Utils.EntityException<T>("Save");
             }
             
@@ -503,8 +529,8 @@ namespace CyvaTor.DBAccess
             }
             catch (Exception ex)
             {
-                // Wraps the error with the same message; the connection is not closed on this
-                // path.
+                // Wraps the error with the same message after closing the connection.
+                objDB.CloseConnection();
                 throw new Exception(ex.Message, ex);
             }
 
@@ -540,17 +566,23 @@ namespace CyvaTor.DBAccess
         {
             bool retValue = true;
             DBAccess objDB = new DBAccess();
-            //Get del sp name
-            string _spName = Utils.GetProcedureName<T>(Utils.ProcedureType.Delete);
-            if (_spName == string.Empty)
-                throw new Utils.EntityException<T>("Delete");
-            //create command
-            DbCommand cmd = objDB.CreateCommand(_spName);
-            //Add ID parameter
-            cmd.Parameters["@ID"].Value = id;
-            //execute
-            cmd.ExecuteNonQuery();
-            objDB.CloseConnection();
+            try
+            {
+                //Get del sp name
+                string _spName = Utils.GetProcedureName<T>(Utils.ProcedureType.Delete);
+                if (_spName == string.Empty)
+                    throw new Utils.EntityException<T>("Delete");
+                //create command
+                DbCommand cmd = objDB.CreateCommand(_spName);
+                //Add ID parameter
+                cmd.Parameters["@ID"].Value = id;
+                //execute
+                cmd.ExecuteNonQuery();
+            }
+            finally
+            {
+                objDB.CloseConnection();
+            }
             return retValue;
         }
         #endregion
@@ -567,20 +599,25 @@ namespace CyvaTor.DBAccess
         {
             bool retValue = true;
             DBAccess objDB = new DBAccess();
-          
-            // Uses the same Delete procedure as DeleteEntity, with the filters applied to its
-            // derived parameters.
-            string _spName = Utils.GetProcedureName<T>(Utils.ProcedureType.Delete); 
-            if (_spName == string.Empty)
-                throw new Utils.EntityException<T>("Delete");
-            DbCommand cmd = objDB.CreateCommand(_spName);
-            //add filter
-            if (filters != null)
-                cmd = AddFilters(cmd, filters);
-            
-            // Returns true on every path that completes without an exception.
-            cmd.ExecuteNonQuery();
-            objDB.CloseConnection();
+            try
+            {
+                // Uses the same Delete procedure as DeleteEntity, with the filters applied to its
+                // derived parameters.
+                string _spName = Utils.GetProcedureName<T>(Utils.ProcedureType.Delete); 
+                if (_spName == string.Empty)
+                    throw new Utils.EntityException<T>("Delete");
+                DbCommand cmd = objDB.CreateCommand(_spName);
+                //add filter
+                if (filters != null)
+                    cmd = AddFilters(cmd, filters);
+
+                // Returns true on every path that completes without an exception.
+                cmd.ExecuteNonQuery();
+            }
+            finally
+            {
+                objDB.CloseConnection();
+            }
             return retValue;
         }
         #endregion
@@ -599,23 +636,29 @@ namespace CyvaTor.DBAccess
         {
             int retValue = 0;
             DBAccess objDB = new DBAccess();
-            // The procedure name must be given; there is no attribute fallback here, unlike the
-            // list and save methods.
-            if (spName == string.Empty)
-                throw new Utils.EntityException<T>("Execute Procedure");
+            try
+            {
+                // The procedure name must be given; there is no attribute fallback here, unlike the
+                // list and save methods.
+                if (spName == string.Empty)
+                    throw new Utils.EntityException<T>("Execute Procedure");
 
-            //create command
-            DbCommand cmd = objDB.CreateCommand(spName);
+                //create command
+                DbCommand cmd = objDB.CreateCommand(spName);
 
-            //add filter
-            if (filters != null)
-                cmd = AddFilters(cmd, filters);
-            
-            cmd.ExecuteNonQuery();
-            // The procedure must expose an @ID parameter; its value after execution is parsed as
-            // the result, and a null or non-numeric value throws.
-            retValue = Convert.ToInt32(cmd.Parameters["@ID"].Value.ToString());
-            objDB.CloseConnection();
+                //add filter
+                if (filters != null)
+                    cmd = AddFilters(cmd, filters);
+
+                cmd.ExecuteNonQuery();
+                // The procedure must expose an @ID parameter; its value after execution is parsed as
+                // the result, and a null or non-numeric value throws.
+                retValue = Convert.ToInt32(cmd.Parameters["@ID"].Value.ToString());
+            }
+            finally
+            {
+                objDB.CloseConnection();
+            }
             return retValue;
         }
         #endregion

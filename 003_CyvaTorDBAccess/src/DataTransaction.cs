@@ -111,9 +111,9 @@ namespace CyvaTor.DBAccess
                 // disposing the scope rolls back everything executed so far.
                 using (TransactionScope ts = new TransactionScope())
                 {
-                    // Connection.Open on an already open connection throws an
-                    // InvalidOperationException, and the catch below only handles DbException, so
-                    // this expects a closed connection.
+                    // The constructor has already opened the connection outside the scope, so it
+                    // is closed and opened again here to enlist in the scope's transaction.
+                    CloseConnection();
                     Connection.Open();
                     foreach (DbCommand dc in cmdArray)
                     {

@@ -12,8 +12,8 @@ namespace CyvaTor.DBAccess
     class Enumerator<T> : IEnumerator
     {
         /// <summary>
-        /// _pos drives MoveNext against the given count, while _current indexes the list; the two
-        /// advance separately.
+        /// _pos drives MoveNext against the given count, and MoveNext sets _current, which indexes
+        /// the list.
         /// </summary>
         int _pos = 0;
         List<T> _list = new List<T>();
@@ -33,7 +33,7 @@ namespace CyvaTor.DBAccess
         }
 
         /// <summary>
-        /// return current value and move to the next one
+        /// return current value
         /// </summary>
         public object Current
         {
@@ -46,10 +46,9 @@ namespace CyvaTor.DBAccess
                 if (_current >= _list.Count)
                     _current = _list.Count - 1;
 
-                // Reading Current also advances the index, so each read of Current returns the
-                // next element, not the same one.
+                // Reading Current does not advance the index; only MoveNext does.
                 if (_list.Count > 0)
-                    retValue = _list[_current++];
+                    retValue = _list[_current];
 
                 return retValue;
             }
@@ -64,6 +63,7 @@ namespace CyvaTor.DBAccess
             // MoveNext returns true exactly _count times and compares against the given count, not
             // the list size. Example: a count of 3 gives true, true, true, then false.
             bool retValue = true;
+            _current = _pos;
             if (_pos++ >= _count)
                 retValue = false;
             return retValue;
@@ -185,6 +185,7 @@ namespace CyvaTor.DBAccess
         public string ResultMessage
         {
             get { return _resultMessage; }
+            internal set { _resultMessage = value; }
         }
 
         //Variables

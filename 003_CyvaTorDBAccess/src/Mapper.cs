@@ -69,46 +69,52 @@ namespace CyvaTor.DBAccess
             entityType retObj = Activator.CreateInstance<entityType>();
             //Our DataAccess class used for manage database and return data from database
             DBAccess access = new DBAccess();
-            //create Command with spName
-            DbCommand cmd = access.CreateCommand(spName);
-            //all procedure that used with mapper class should have ID as input parameter
-            access.CreateParameter(cmd, "@ID", DbType.Int32, id);
-            //get DataTable of the one entity
-            DataTable dt = access.GetDataTable(cmd);
-
-            //check if the table has rows
-            if (dt.Rows.Count > 0)
-            {
-                //get only first row  
-                DataRow dr = dt.Rows[0];
-                //get a map of fields that have MapField property attribute
-                Dictionary<MapFieldAttribute, PropertyInfo> pFields = GetMapFields(retObj.GetType());
-                //loop on map fields
-                foreach (KeyValuePair<MapFieldAttribute, PropertyInfo> pField in pFields)
-                {
-                    //check in select contain colomns or not
-                    if (dr.Table.Columns.Contains(pField.Key.DbField)
-                        && dr[pField.Key.DbField] != null
-                        && !Convert.IsDBNull(dr[pField.Key.DbField]))
-                        // set value of property
-                        pField.Value.SetValue(retObj, dr[pField.Key.DbField], null);
-                }
-            }
-            //get the message of store procedure
             try
             {
-                // ReturnMessage is read after the reader has been loaded and closed, so output
-                // parameter values are available by this point.
-                System.Reflection.PropertyInfo prop = retObj.GetType().GetProperty("ReturnMessage");
-                if (prop != null)
-                    if (cmd.Parameters.Contains("@ReturnMessage"))
-                        prop.SetValue(retObj, cmd.Parameters["@ReturnMessage"].Value.ToString(), null);
+                //create Command with spName
+                DbCommand cmd = access.CreateCommand(spName);
+                //all procedure that used with mapper class should have ID as input parameter
+                access.CreateParameter(cmd, "@ID", DbType.Int32, id);
+                //get DataTable of the one entity
+                DataTable dt = access.GetDataTable(cmd);
+
+                //check if the table has rows
+                if (dt.Rows.Count > 0)
+                {
+                    //get only first row  
+                    DataRow dr = dt.Rows[0];
+                    //get a map of fields that have MapField property attribute
+                    Dictionary<MapFieldAttribute, PropertyInfo> pFields = GetMapFields(retObj.GetType());
+                    //loop on map fields
+                    foreach (KeyValuePair<MapFieldAttribute, PropertyInfo> pField in pFields)
+                    {
+                        //check in select contain colomns or not
+                        if (dr.Table.Columns.Contains(pField.Key.DbField)
+                            && dr[pField.Key.DbField] != null
+                            && !Convert.IsDBNull(dr[pField.Key.DbField]))
+                            // set value of property
+                            pField.Value.SetValue(retObj, dr[pField.Key.DbField], null);
+                    }
+                }
+                //get the message of store procedure
+                try
+                {
+                    // ReturnMessage is read after the reader has been loaded and closed, so output
+                    // parameter values are available by this point.
+                    System.Reflection.PropertyInfo prop = retObj.GetType().GetProperty("ReturnMessage");
+                    if (prop != null)
+                        if (cmd.Parameters.Contains("@ReturnMessage"))
+                            prop.SetValue(retObj, cmd.Parameters["@ReturnMessage"].Value.ToString(), null);
+                }
+                catch
+                {
+                }
             }
-            catch
+            finally
             {
+                //Close the connection
+                access.CloseConnection();
             }
-            //Close the connection
-            access.CloseConnection();
 
             // If the procedure returns no rows, this is a freshly constructed entity with default
             // values, not null.

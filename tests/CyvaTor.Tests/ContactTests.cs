@@ -31,7 +31,6 @@ namespace CyvaTor.Tests
     {
         public bool RunTogether(params DbCommand[] commands)
         {
-            CloseConnection();
             return ExecuteInTransaction(commands);
         }
 
@@ -75,6 +74,16 @@ namespace CyvaTor.Tests
             return ContactActions.GetAllContacts().Where(c => c.LastName == _lastName).ToList();
         }
 
+        /// <summary>
+        /// Sessions open on the server for this user; a connection left open adds one.
+        /// </summary>
+        private static int Sessions()
+        {
+            DBAccess.DBAccess access = new DBAccess.DBAccess();
+            DbCommand count = access.CreateCommand("SELECT COUNT(*) FROM information_schema.PROCESSLIST", CommandType.Text);
+            return Convert.ToInt32(access.GetDataTable(count).Rows[0][0]);
+        }
+
         private DbCommand SaveCommand(DBAccess.DBAccess access, string title, string firstName)
         {
             DbCommand cmd = access.CreateCommand("pContactSave");
@@ -98,6 +107,10 @@ namespace CyvaTor.Tests
             ContactEntity read = ContactActions.GetContactEntityById(id);
             Assert.Equal(new[] { "Mr", "Ann", _lastName, "ann@example.org" }, new[] { read.Title, read.FirstName, read.LastName, read.Email });
             Assert.Single(Mine());
+
+            int before = Sessions();
+            Assert.ThrowsAny<Exception>(() => BLBase.SaveEntity(new ContactEntity { Title = new string('T', 30), FirstName = "Ann", LastName = _lastName }));
+            Assert.True(Sessions() <= before);
         }
 
         [Fact]
@@ -106,6 +119,10 @@ namespace CyvaTor.Tests
             ContactEntity blank = BLBase.GetEntity<ContactEntity>(0);
             Assert.Equal(0, blank.ID);
             Assert.Equal(string.Empty, blank.FirstName);
+
+            int before = Sessions();
+            Assert.ThrowsAny<Exception>(() => Mapper.GetEntity<ContactEntity>(1, "pNoSuchProcedure"));
+            Assert.True(Sessions() <= before);
         }
 
         [Fact]
@@ -116,7 +133,11 @@ namespace CyvaTor.Tests
             Save("C");
             DataSourceCollection<ContactEntity> all = BLBase.GetEntities<ContactEntity>();
             Assert.Equal(all.List.Count, all.Count);
+            Assert.Equal(all.Count + " contacts", all.ResultMessage);
             Assert.Equal(new[] { "A", "B", "C" }, Mine().Select(c => c.FirstName));
+
+            DataSourceCollection<ContactEntity> sorted = BLBase.GetEntities<ContactEntity>("FirstName", "DESC", null);
+            Assert.Equal(new[] { "C", "B", "A" }, sorted.List.Where(c => c.LastName == _lastName).Select(c => c.FirstName));
 
             DataSourceCollection<ContactEntity> top = BLBase.GetEntities<ContactEntity>(new[] { new FilterInfo("top", 2) });
             Assert.Equal(all.List.Take(2).Select(c => c.ID), top.List.Select(c => c.ID));
@@ -135,7 +156,9 @@ namespace CyvaTor.Tests
 
             Assert.Equal(new[] { 3, 4, all.Count }, new[] { paging.BeginRec, paging.EndRec, paging.TotalRec });
             Assert.Equal(2, page.Count);
+            Assert.Equal(all.Count + " contacts", page.ResultMessage);
             Assert.Equal(all.Skip(2).Take(2).Select(c => c.ID), page.Cast<ContactEntity>().Select(c => c.ID));
+            Assert.Equal(all.Skip(2).Take(2).Select(c => c.ID), BLBase.GetEntities<ContactEntity>(true, 1, 2).List.Select(c => c.ID));
         }
 
         [Fact]
@@ -155,12 +178,21 @@ namespace CyvaTor.Tests
             int id = BLBase.ExecuteProcedure<ContactEntity>(filters, "pContactSave");
             Assert.True(id > 0);
             Assert.Equal(id, Mine().Single().ID);
+
+            int before = Sessions();
+            Assert.ThrowsAny<Exception>(() => BLBase.ExecuteProcedure<ContactEntity>(null, "pContactList"));
+            Assert.True(Sessions() <= before);
         }
 
         [Fact]
-        public void GetEntities_WithoutSPNamesThrows()
+        public void WithoutSPNames_ThrowsAndClosesTheConnection()
         {
+            int before = Sessions();
             Assert.Throws<Utils.EntityException<NoProcedureEntity>>(() => BLBase.GetEntities<NoProcedureEntity>());
+            Assert.Throws<Utils.EntityException<NoProcedureEntity>>(() => BLBase.GetEntitiesPaging<NoProcedureEntity>(new Paging(), null));
+            Assert.Throws<Utils.EntityException<NoProcedureEntity>>(() => BLBase.DeleteEntity<NoProcedureEntity>(1));
+            Assert.Throws<Utils.EntityException<NoProcedureEntity>>(() => BLBase.DeleteEntities<NoProcedureEntity>(null));
+            Assert.True(Sessions() <= before);
         }
 
         [Fact]
