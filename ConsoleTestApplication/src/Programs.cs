@@ -21,7 +21,7 @@ namespace ConsoleTestApplication
         /// </summary>
         static void GetContactItemWithID2() 
         {
-            ContactEntity note_act = ContactActions.GetContactEntityById(2);
+            ContactEntity contact = ContactActions.GetContactEntityById(2);
         }
 
         /// <summary>
@@ -30,14 +30,14 @@ namespace ConsoleTestApplication
         /// </summary>
         static void GetAllContacts()
         {
-            List<ContactEntity> note_list = ContactActions.GetAllContacts();
+            List<ContactEntity> contacts = ContactActions.GetAllContacts();
             // An empty list prints nothing, while a null list makes the foreach throw
             // NullReferenceException.
-            foreach (ContactEntity note_item in note_list)
+            foreach (ContactEntity contact in contacts)
             {
                 // {0} and {1} take FirstName and LastName in argument order, and a null name
                 // prints as empty text, so each contact always gets one line.
-                Console.WriteLine("First Name: {0}, Last Name: {1}", note_item.FirstName, note_item.LastName);
+                Console.WriteLine("First Name: {0}, Last Name: {1}", contact.FirstName, contact.LastName);
             }
         }
     }

@@ -31,7 +31,7 @@ namespace CyvaTor.BusinessActions
             return list;
         }
 
-        private static List<ContactEntity> GetTopNTests(int topN)
+        private static List<ContactEntity> GetTopNContacts(int topN)
         {
             // The "top" filter caps the count at topN; how zero or negative values are treated is
             // left to GetEntities.

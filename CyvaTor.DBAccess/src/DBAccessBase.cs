@@ -269,17 +269,17 @@ namespace CyvaTor.DBAccess
                 // The reader is consumed fully before CloseConnection; reversing the order would cut
                 // the reader off.
                 DbDataReader reader = objDB.GetReader(cmd);
-                DataSourceCollection<T> dll = new DataSourceCollection<T>(reader, message);
+                DataSourceCollection<T> entities = new DataSourceCollection<T>(reader, message);
                 // Output parameters are filled once the reader is closed, so the message is read
                 // after that.
                 reader.Close();
                 try
                 {
                     if (cmd.Parameters.Contains("@ReturnMessage"))
-                        dll.ResultMessage = cmd.Parameters["@ReturnMessage"].Value.ToString();
+                        entities.ResultMessage = cmd.Parameters["@ReturnMessage"].Value.ToString();
                 }
                 catch { }
-                return dll;
+                return entities;
             }
             finally
             {
@@ -395,17 +395,17 @@ namespace CyvaTor.DBAccess
                 if (filters != null)
                     cmd = AddFilters(cmd, filters);
                 DbDataReader reader = objDB.GetReader(cmd);
-                DataSourceCollection<T> dll = new DataSourceCollection<T>(reader, paging, message);
+                DataSourceCollection<T> entities = new DataSourceCollection<T>(reader, paging, message);
                 // As with the unpaged list, @ReturnMessage is read once the reader is closed.
                 reader.Close();
                 try 
                 { 
                     if (cmd.Parameters.Contains("@ReturnMessage"))
-                        dll.ResultMessage = cmd.Parameters["@ReturnMessage"].Value.ToString();
+                        entities.ResultMessage = cmd.Parameters["@ReturnMessage"].Value.ToString();
                 }
                 catch
                 { }
-                return dll;
+                return entities;
             }
             finally
             {
@@ -460,16 +460,16 @@ namespace CyvaTor.DBAccess
             // Opens a connection, which is closed again if a missing procedure name throws below.
             DBAccess objDB = new DBAccess();
             //Objtian sp save name
-            string _spName = Utils.GetProcedureName<T>(Utils.ProcedureType.Save);
+            string spName = Utils.GetProcedureName<T>(Utils.ProcedureType.Save);
             //if the name is empty
-            if (_spName == string.Empty)
+            if (spName == string.Empty)
             {
                 objDB.CloseConnection();
                 throw new Utils.EntityException<T>("Save");
             }
             
             //create DbCommand
-            DbCommand cmd = objDB.CreateCommand(_spName);
+            DbCommand cmd = objDB.CreateCommand(spName);
 
             //Read the name of property from Map app
             foreach (PropertyInfo pro in pros)
@@ -485,13 +485,13 @@ namespace CyvaTor.DBAccess
                     {
                         // DbField names are written with or without "@"; one is added when it is
                         // missing.
-                        string parametarName = fdAttr.DbField.StartsWith("@") ? fdAttr.DbField : "@" + fdAttr.DbField;
+                        string parameterName = fdAttr.DbField.StartsWith("@") ? fdAttr.DbField : "@" + fdAttr.DbField;
 
                         //Check of the name if it=existed
-                        if (cmd.Parameters.Contains(parametarName) == true)
+                        if (cmd.Parameters.Contains(parameterName) == true)
                         {
                             //Set the parameter type
-                            cmd.Parameters[parametarName].DbType = Utils.GetDbType(pro.PropertyType);
+                            cmd.Parameters[parameterName].DbType = Utils.GetDbType(pro.PropertyType);
                             //Get the value from business entity
                             try
                             {
@@ -499,16 +499,16 @@ namespace CyvaTor.DBAccess
                                 // removes the parameter, so the procedure sees it as not supplied.
                                 object parameterValue = pro.GetValue(entity, null);
                                 if (parameterValue != null)
-                                    cmd.Parameters[parametarName].Value = parameterValue;
+                                    cmd.Parameters[parameterName].Value = parameterValue;
                                 else
                                 {
-                                    cmd.Parameters[parametarName].Value = DBNull.Value;
+                                    cmd.Parameters[parameterName].Value = DBNull.Value;
                                 }
                             }
                             catch
                             {
                                 //Remove the parameter, becaz we dont want read it
-                                cmd.Parameters.Remove(parametarName);
+                                cmd.Parameters.Remove(parameterName);
                             }
                         }
                     }
@@ -569,11 +569,11 @@ namespace CyvaTor.DBAccess
             try
             {
                 //Get del sp name
-                string _spName = Utils.GetProcedureName<T>(Utils.ProcedureType.Delete);
-                if (_spName == string.Empty)
+                string spName = Utils.GetProcedureName<T>(Utils.ProcedureType.Delete);
+                if (spName == string.Empty)
                     throw new Utils.EntityException<T>("Delete");
                 //create command
-                DbCommand cmd = objDB.CreateCommand(_spName);
+                DbCommand cmd = objDB.CreateCommand(spName);
                 //Add ID parameter
                 cmd.Parameters["@ID"].Value = id;
                 //execute
@@ -603,10 +603,10 @@ namespace CyvaTor.DBAccess
             {
                 // Uses the same Delete procedure as DeleteEntity, with the filters applied to its
                 // derived parameters.
-                string _spName = Utils.GetProcedureName<T>(Utils.ProcedureType.Delete); 
-                if (_spName == string.Empty)
+                string spName = Utils.GetProcedureName<T>(Utils.ProcedureType.Delete); 
+                if (spName == string.Empty)
                     throw new Utils.EntityException<T>("Delete");
-                DbCommand cmd = objDB.CreateCommand(_spName);
+                DbCommand cmd = objDB.CreateCommand(spName);
                 //add filter
                 if (filters != null)
                     cmd = AddFilters(cmd, filters);

@@ -25,11 +25,11 @@ namespace CyvaTor.DBAccess
         /// which support enumerate on entitis list....
         /// </summary>
         /// <param name="list">list of entities </param>
-        /// <param name="_count">count of entities</param>
-        public Enumerator(List<T> list, int _count)
+        /// <param name="count">count of entities</param>
+        public Enumerator(List<T> list, int count)
         {
             _list = list;
-            this._count = _count;
+            _count = count;
         }
 
         /// <summary>
@@ -321,21 +321,21 @@ namespace CyvaTor.DBAccess
         {
             // Out-of-range indices are swallowed, so the result keeps whatever elements were added
             // before the first bad index.
-            List<T> _tmpList = new List<T>();
+            List<T> tmpList = new List<T>();
             try
             {
                 // Example: with 10 items, Slice(8, 5) adds items 8 and 9, stops at index 10, and
                 // returns 2 items.
                 for (int i = startIndex, n = startIndex + length; i < n; i++)
                 {
-                    _tmpList.Add(_list[i]);
+                    tmpList.Add(_list[i]);
                 }
             }
             catch { }
 
             // The new collection takes its count from the items actually copied and has no paging
             // or message.
-            return new DataSourceCollection<T>(_tmpList,_tmpList.Count);
+            return new DataSourceCollection<T>(tmpList,tmpList.Count);
         }
 
         /// <summary>

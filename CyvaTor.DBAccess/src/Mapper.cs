@@ -184,25 +184,25 @@ namespace CyvaTor.DBAccess
         /// </summary>
         /// <typeparam name="T">generic entity object</typeparam>
         /// <param name="reader">sql data coming from database</param>
-        /// <param name="_count">out to return count of rows from entity list</param>
-        public static List<T> GetEntities<T>(DbDataReader reader, ref int _count)
+        /// <param name="count">out to return count of rows from entity list</param>
+        public static List<T> GetEntities<T>(DbDataReader reader, ref int count)
         {
-           // _count is incremented rather than reset, so the caller's starting value is added to
+           // count is incremented rather than reset, so the caller's starting value is added to
            // the row count unless a second result set overrides it.
            List<T> list = new List<T>();
             
             // A throwaway instance supplies the runtime type for the column map; T needs a public
             // parameterless constructor.
-            T type = Activator.CreateInstance<T>();
+            T instance = Activator.CreateInstance<T>();
            //Get minimize collection of fields without extra collection of fields from base class
-           Dictionary<int, PropertyInfo> pFields  = GetMapFields(type.GetType(), reader);
+           Dictionary<int, PropertyInfo> pFields  = GetMapFields(instance.GetType(), reader);
            
              //Loop throuh entity objects
             while (reader.Read())
             {
                 // Counts rows in the first result set. Example: with 3 rows and a starting value
                 // of 0, the count is 3 unless a second result set follows.
-                _count++;
+                count++;
                 //Create a new instance of object
                 T selObj = Activator.CreateInstance<T>();
                 //Loop through entity properties
@@ -226,7 +226,7 @@ namespace CyvaTor.DBAccess
                 // this replaces the counted value, for example 3 read rows with a total of 120
                 // gives 120.
                 reader.Read();
-               _count = reader.GetInt32(0);
+               count = reader.GetInt32(0);
             }
            
             return list;
@@ -238,9 +238,9 @@ namespace CyvaTor.DBAccess
         /// </summary>
         /// <typeparam name="T"></typeparam>
         /// <param name="reader">sql data coming from database</param>
-        /// <param name="_paging">out to return entity list paging</param>
+        /// <param name="paging">out to return entity list paging</param>
         /// <returns></returns>
-       public static List<T> GetEntitiesPaging<T>(DbDataReader reader, ref Paging _paging)
+       public static List<T> GetEntitiesPaging<T>(DbDataReader reader, ref Paging paging)
         {
             // The procedure must return the paging row first, with begin, end and total as int in
             // columns 0 to 2, and the entity rows in the next result set.
@@ -251,20 +251,20 @@ namespace CyvaTor.DBAccess
             {
                 // The direct cast to int throws if the column is not Int32, for example a bigint
                 // total.
-                _paging.BeginRec = (int)reader.GetValue(0);
-                _paging.EndRec = (int)reader.GetValue(1);
-                // If several paging rows come back, the last one wins; if none come back, _paging
+                paging.BeginRec = (int)reader.GetValue(0);
+                paging.EndRec = (int)reader.GetValue(1);
+                // If several paging rows come back, the last one wins; if none come back, paging
                 // keeps the values it was passed.
-                _paging.TotalRec = (int)reader.GetValue(2);
+                paging.TotalRec = (int)reader.GetValue(2);
             }
 
             //Move next to read select query 
             if (reader.NextResult())
             {
                 //get instance of generic object
-                T type = Activator.CreateInstance<T>();
+                T instance = Activator.CreateInstance<T>();
                 //Get minimize collection of fields without extra collection of fields from base class
-                Dictionary<int, PropertyInfo> pFields = GetMapFields(type.GetType(), reader);
+                Dictionary<int, PropertyInfo> pFields = GetMapFields(instance.GetType(), reader);
 
                 //Loop throuh entity objects
                 while (reader.Read())
