@@ -21,7 +21,7 @@ namespace ConsoleTestApplication
         /// </summary>
         static void GetContactItemWithID2() 
         {
-            ContactEntity contact = ContactActions.GetContactEntityById(2);
+            ContactActions.GetContactEntityById(2);
         }
 
         /// <summary>

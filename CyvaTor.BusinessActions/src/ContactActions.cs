@@ -10,25 +10,14 @@ namespace CyvaTor.BusinessActions
     {
         public static ContactEntity GetContactEntityById(int id)
         {
-            // Stays null if GetEntity returns null for an unknown id.
-            ContactEntity entity = null;
-
             //try the static BLBase GetEntity function
-            entity = BLBase.GetEntity<ContactEntity>(id);
-
-            return entity;
+            return BLBase.GetEntity<ContactEntity>(id);
         }
         
         public static List<ContactEntity> GetAllContacts()
         {
-            // This empty list is replaced by the GetEntities result, so an empty return depends
-            // only on that call.
-            List<ContactEntity> list = new List<ContactEntity>();
-
             //call GetEntities without filters to get them all
-            list = BLBase.GetEntities<ContactEntity>().List;
-
-            return list;
+            return BLBase.GetEntities<ContactEntity>().List;
         }
 
         private static List<ContactEntity> GetTopNContacts(int topN)
@@ -38,9 +27,7 @@ namespace CyvaTor.BusinessActions
             FilterInfo[] filters = { new FilterInfo("top", topN) };
 
             //get the list using the topN filter
-            List<ContactEntity> list = BLBase.GetEntities<ContactEntity>(filters).List;
-
-            return list;
+            return BLBase.GetEntities<ContactEntity>(filters).List;
         }
     }
 }

@@ -209,7 +209,6 @@ namespace CyvaTor.DBAccess
         /// <returns>DbCommand</returns>
         public static DbCommand AddFilters(DbCommand cmd,FilterInfo[] filters)
         {
-            DbCommand retCmd = cmd;
             foreach (FilterInfo item in filters)
             {
                 // A missing "@" prefix is added, so "Name" and "@Name" both match the same
@@ -222,17 +221,17 @@ namespace CyvaTor.DBAccess
               {
                   // Matching is case-insensitive, and only parameters that already exist are set;
                   // a filter with no matching parameter is dropped without notice.
-                  for (int i = 0; i < retCmd.Parameters.Count; i++)
+                  for (int i = 0; i < cmd.Parameters.Count; i++)
                   {
-                      if (retCmd.Parameters[i].ParameterName.ToLower() == paramName.ToLower())
+                      if (cmd.Parameters[i].ParameterName.ToLower() == paramName.ToLower())
                       {
-                          retCmd.Parameters[i].Value = item.Value;
+                          cmd.Parameters[i].Value = item.Value;
                           break;
                       }
                   }
               }
             }
-            return retCmd;
+            return cmd;
         }
 
         #region GetEntities
@@ -249,7 +248,6 @@ namespace CyvaTor.DBAccess
             // Constructing DBAccess opens the connection right away; the finally below closes it
             // on every path, a missing procedure name included.
             DBAccess objDB = new DBAccess();
-            string message = string.Empty;
             try
             {
                 //if the store procedure name empty
@@ -269,7 +267,7 @@ namespace CyvaTor.DBAccess
                 // The reader is consumed fully before CloseConnection; reversing the order would cut
                 // the reader off.
                 DbDataReader reader = objDB.GetReader(cmd);
-                DataSourceCollection<T> entities = new DataSourceCollection<T>(reader, message);
+                DataSourceCollection<T> entities = new DataSourceCollection<T>(reader, string.Empty);
                 // Output parameters are filled once the reader is closed, so the message is read
                 // after that.
                 reader.Close();
@@ -378,7 +376,6 @@ namespace CyvaTor.DBAccess
             // The paging argument must not be null; it is filled with the values from the
             // procedure's first result set.
             DBAccess objDB = new DBAccess();
-            string message=string.Empty;
             try
             {
                 //if the store procedure name empty
@@ -395,7 +392,7 @@ namespace CyvaTor.DBAccess
                 if (filters != null)
                     cmd = AddFilters(cmd, filters);
                 DbDataReader reader = objDB.GetReader(cmd);
-                DataSourceCollection<T> entities = new DataSourceCollection<T>(reader, paging, message);
+                DataSourceCollection<T> entities = new DataSourceCollection<T>(reader, paging, string.Empty);
                 // As with the unpaged list, @ReturnMessage is read once the reader is closed.
                 reader.Close();
                 try 
@@ -564,7 +561,6 @@ namespace CyvaTor.DBAccess
         public static bool DeleteEntity<T>(int id)
             where T : IBaseEntity
         {
-            bool retValue = true;
             DBAccess objDB = new DBAccess();
             try
             {
@@ -583,7 +579,7 @@ namespace CyvaTor.DBAccess
             {
                 objDB.CloseConnection();
             }
-            return retValue;
+            return true;
         }
         #endregion
 
@@ -597,7 +593,6 @@ namespace CyvaTor.DBAccess
         public static bool DeleteEntities<T>(FilterInfo[] filters)
             where T : IBaseEntity
         {
-            bool retValue = true;
             DBAccess objDB = new DBAccess();
             try
             {
@@ -618,7 +613,7 @@ namespace CyvaTor.DBAccess
             {
                 objDB.CloseConnection();
             }
-            return retValue;
+            return true;
         }
         #endregion
 

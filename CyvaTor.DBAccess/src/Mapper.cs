@@ -101,7 +101,7 @@ namespace CyvaTor.DBAccess
                 {
                     // ReturnMessage is read after the reader has been loaded and closed, so output
                     // parameter values are available by this point.
-                    System.Reflection.PropertyInfo prop = retObj.GetType().GetProperty("ReturnMessage");
+                    PropertyInfo prop = retObj.GetType().GetProperty("ReturnMessage");
                     if (prop != null)
                         if (cmd.Parameters.Contains("@ReturnMessage"))
                             prop.SetValue(retObj, cmd.Parameters["@ReturnMessage"].Value.ToString(), null);
