@@ -267,7 +267,7 @@ namespace CyvaTor.DBAccess
                 // The reader is consumed fully before CloseConnection; reversing the order would cut
                 // the reader off.
                 DbDataReader reader = objDB.GetReader(cmd);
-                DataSourceCollection<T> entities = new DataSourceCollection<T>(reader, string.Empty);
+                DataSourceCollection<T> entities = new DataSourceCollection<T>(reader);
                 // Output parameters are filled once the reader is closed, so the message is read
                 // after that.
                 reader.Close();
